@@ -20,6 +20,7 @@ namespace UnityEngine
 		/// </summary>
 		public static void Frame()
 		{
+			Time.time += Time.deltaTime;
 			List<MonoBehaviour> behaviours = objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
 			foreach (MonoBehaviour b in behaviours)
 			{
@@ -36,7 +37,6 @@ namespace UnityEngine
 			}
 			foreach (MonoBehaviour b in behaviours)
 				b.RunCoroutines();
-			Time.time += Time.deltaTime;
 			Input.buttonDown = Input.buttonUp = false;
 		}
 
