@@ -17,21 +17,21 @@ public static class Scene
 	public static void Build()
 	{
 		Engine.Reset();
-		GameObject main = Make("Main Camera", "MainCamera", null, 0, 0);
+		GameObject main = Make("Main Camera", tag: "MainCamera");
 		main.AddComponent<Camera>();
 		main.AddComponent<AudioSource>();
 		SoundManager sound = main.AddComponent<SoundManager>();
 		foreach (var field in typeof(SoundManager).GetFields().Where(f => f.FieldType == typeof(AudioClip)))
 			field.SetValue(sound, new AudioClip { name = field.Name });
 
-		GameObject camera = Make("GameCamera", "Untagged", null, 0, 0);
+		GameObject camera = Make("GameCamera");
 		camera.AddComponent<Camera>().depth = 1;
 		GameManager game = camera.AddComponent<GameManager>();
 		game.currentLevel = 1;
-		game.lineRender = Make("Line", "Untagged", null, 0, 0);
+		game.lineRender = Make("Line");
 		game.lineRender.AddComponent<LineRenderer>();
-		game.SparkSpriteAnimator = Make("Spark", "Untagged", null, 0, 0);
-		game.FadeInFadeOutImage = Make("Fade", "Untagged", null, 0, 0).AddComponent<tk2dSprite>();
+		game.SparkSpriteAnimator = Make("Spark");
+		game.FadeInFadeOutImage = Make("Fade").AddComponent<tk2dSprite>();
 		game.InsructionSprite = Box("Instructions", null, 6, 0, -5, 20, 8);
 		game.ManiaInsructionSprite = Box("ManiaInstruction", null, 6, 0, -5, 20, 8);
 		game.InsructionSprite.SetActive(false);
@@ -42,12 +42,12 @@ public static class Scene
 		game.replayBtn = Box("Replay_Button", null, 2, 6, 0, 1, 1);
 		game.backBtn = Box("Back_Button", null, 4, 6, 0, 1, 1);
 		Box("Help_Button", null, 6, 6, 0, 1, 1);
-		Make("ModeText", "Untagged", Make("BG", "Untagged", null, 0, 0).transform, 0, 0).AddComponent<tk2dSprite>().SetSprite("Classic");
+		Make("ModeText", Make("BG").transform).AddComponent<tk2dSprite>().SetSprite("Classic");
 
-		UIManager ui = Make("UIManager", "Untagged", null, 0, 0).AddComponent<UIManager>();
-		ui.GameplayType = Make("GameplayType", "Untagged", null, 0, 0);
-		ui.LevelSelection = Make("LevelSelection", "Untagged", null, 0, 0);
-		ui.LevelComplete = Make("LevelComplete", "Untagged", null, 0, 0);
+		UIManager ui = Make("UIManager").AddComponent<UIManager>();
+		ui.GameplayType = Make("GameplayType");
+		ui.LevelSelection = Make("LevelSelection");
+		ui.LevelComplete = Make("LevelComplete");
 		ui.LevelSelection.SetActive(false);
 		ui.LevelComplete.SetActive(false);
 		// The first frame: GameManager stores each level's value, which gives its prefab's children.
@@ -63,22 +63,22 @@ public static class Scene
 	/// </summary>
 	static GameObject Level(int i, int value)
 	{
-		GameObject level = Make("Level" + i, "Scene", null, 0, 0);
+		GameObject level = Make("Level" + i, tag: "Scene");
 		for (int k = 1; k <= value; k++)
 		{
 			if (k <= value / 2)
-				Make("Mark", "Untagged", Box("" + k, level.transform, 2 * (k - 1), 0, 0, 1, 1, "Number" + k).transform, 2 * (k - 1), 0).SetActive(false);
+				Make("Mark", Box("" + k, level.transform, 2 * (k - 1), 0, 0, 1, 1, "Number" + k).transform, 2 * (k - 1), 0).SetActive(false);
 			else
-				Make("" + k, "Untagged", level.transform, 0, 0);
+				Make("" + k, level.transform);
 		}
 		Box("Obstacle", level.transform, 4, -2, 0, 1, 1);
 		Box("Arrow", level.transform, 2, 2, 0, 1, 1);
-		Make("Board", "Untagged", level.transform, 6, 0).AddComponent<BoxCollider2D>().size = new Vector2(20, 8);
+		Make("Board", level.transform, 6, 0).AddComponent<BoxCollider2D>().size = new Vector2(20, 8);
 		level.SetActive(false);
 		return level;
 	}
 
-	static GameObject Make(string name, string tag, Transform parent, float x, float y, float z = 0)
+	static GameObject Make(string name, Transform parent = null, float x = 0, float y = 0, float z = 0, string tag = "Untagged")
 	{
 		GameObject o = new GameObject(name);
 		o.tag = tag;
@@ -89,14 +89,14 @@ public static class Scene
 
 	static GameObject Box(string name, Transform parent, float x, float y, float z, float width, float height, string tag = null)
 	{
-		GameObject o = Make(name, tag ?? name, parent, x, y, z);
+		GameObject o = Make(name, parent, x, y, z, tag ?? name);
 		o.AddComponent<BoxCollider>().size = new Vector3(width, height, 1);
 		return o;
 	}
 
 	static GameObject Label(string name)
 	{
-		GameObject o = Make(name, "Untagged", null, 0, 8);
+		GameObject o = Make(name, null, 0, 8);
 		o.AddComponent<TextMesh>();
 		o.AddComponent<LabelScript>();
 		return o;
