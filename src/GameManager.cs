@@ -110,26 +110,22 @@ public class GameManager : MonoBehaviour
 						isMousePressed = true;
 						Camera.main.SendMessage ("onNumberTouchedPlay");			
 					}else if(hit.collider.transform.tag.Equals ("Mode_Button") && (GameObject.FindWithTag ("Scene")) != null){
-						// This flips between modes by enum value: CLASSIC is 0 and MANIA is 1, so
-						// this relies on the declaration order of GameMode.
-						int mode = (GAME_MODE==GameMode.CLASSIC) ? 1 : 0;
-						GAME_MODE = (GameMode)mode;
+						GAME_MODE = (GAME_MODE==GameMode.CLASSIC) ? GameMode.MANIA : GameMode.CLASSIC;
 						string sprite = (GAME_MODE == GameMode.CLASSIC) ? "Classic" : "Mania";
 						GameObject.Find ("BG").transform.Find("ModeText").gameObject.GetComponent<tk2dSprite>().SetSprite(sprite);	
 						replayGame();
 					}else if(hit.collider.transform.tag.Equals ("Back_Button") && (GameObject.FindWithTag ("Scene")) != null){
 						removeCurrentLevel();
 						Camera.main.SendMessage ("mainMenuBackgroundMusicPlay");
-						GameObject UIObj = GameObject.Find ("UIManager");
-						UIManager UIObj_=UIObj.GetComponent<UIManager>() as UIManager;
+						UIManager uiManager=GameObject.Find ("UIManager").GetComponent<UIManager>();
                         if (GAME_MODE == GameMode.MANIA)
                         {
-                            UIObj_.GameplayTypePanelFnFromMania();
+                            uiManager.GameplayTypePanelFnFromMania();
                             // This uses the camera on this object, not Camera.main.
                             GetComponent<Camera>().depth = 0;
                         }
                         else {
-                            UIObj_.showLevelSelectionScene();
+                            uiManager.showLevelSelectionScene();
                         }
 					}else if(hit.collider.transform.tag.Equals ("Replay_Button") && (GameObject.FindWithTag ("Scene")) != null){
 						replayGame();
@@ -179,7 +175,7 @@ public class GameManager : MonoBehaviour
 			if (Physics.Raycast (ray1, out hit2)) {
 				if (hit2.collider != null) {
 					if(hit2.collider.transform.tag.Equals ("Number"+nextNum)) {
-						 hit2.collider.transform.gameObject.transform.GetChild(0).gameObject.SetActive(true);
+						 hit2.collider.transform.GetChild(0).gameObject.SetActive(true);
 						 // This commits the stroke and ends the drag; the player must lift and
 						 // press again on the number just reached.
 						 prevPointsList.AddRange(pointsList);
@@ -233,9 +229,9 @@ public class GameManager : MonoBehaviour
 	}
 
 	public  void removeCurrentLevel(){
-		GameObject Scene_ = GameObject.FindGameObjectWithTag("Scene") as GameObject;
-		Scene_.SetActive(false);
-		Destroy(Scene_);
+		GameObject scene = GameObject.FindGameObjectWithTag("Scene");
+		scene.SetActive(false);
+		Destroy(scene);
 	}
 
 	/// <summary>
@@ -250,15 +246,13 @@ public class GameManager : MonoBehaviour
 
 	public void replayGame(){
 		removeCurrentLevel();
-		GameObject UIObj = GameObject.Find("UIManager");
-		UIManager UIObj2=UIObj.GetComponent<UIManager>()  as UIManager;
-		UIObj2.replayLevel();
+		UIManager uiManager=GameObject.Find("UIManager").GetComponent<UIManager>();
+		uiManager.replayLevel();
 	}
 	public void replayGame2(){
 		GAME_MODE=GameMode.MANIA;
-		GameObject UIObj = GameObject.Find("UIManager");
-		UIManager UIObj2=UIObj.GetComponent<UIManager>()  as UIManager;
-		UIObj2.replayLevel();
+		UIManager uiManager=GameObject.Find("UIManager").GetComponent<UIManager>();
+		uiManager.replayLevel();
 	}
 
 	/// <summary>
