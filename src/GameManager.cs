@@ -246,13 +246,11 @@ public class GameManager : MonoBehaviour
 
 	public void replayGame(){
 		removeCurrentLevel();
-		UIManager uiManager=GameObject.Find("UIManager").GetComponent<UIManager>();
-		uiManager.replayLevel();
+		GameObject.Find("UIManager").GetComponent<UIManager>().replayLevel();
 	}
 	public void replayGame2(){
 		GAME_MODE=GameMode.MANIA;
-		UIManager uiManager=GameObject.Find("UIManager").GetComponent<UIManager>();
-		uiManager.replayLevel();
+		GameObject.Find("UIManager").GetComponent<UIManager>().replayLevel();
 	}
 
 	/// <summary>
