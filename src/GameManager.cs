@@ -161,6 +161,8 @@ public class GameManager : MonoBehaviour
 				// current stroke.
 				checkForLineCollision(prevPointsList);
 				checkForLineCollision(pointsList);
+				if(!isMousePressed)
+					return;
 			}
 			Vector3 worldPosition = Camera.main.ScreenToWorldPoint (Input.mousePosition);
 			RaycastHit2D hit = Physics2D.Raycast (worldPosition, Vector2.zero);
@@ -283,21 +285,20 @@ public class GameManager : MonoBehaviour
 
 		/// <summary>
 		/// Only the newest segment of the current stroke is tested against segments of pointsArr.
-		/// The final pair is skipped because it is that same segment or touches it.
+		/// Segments that touch it, and the newest segment itself, share an endpoint and never count.
 		/// </summary>
 		void checkForLineCollision(List<Vector3> pointsArr){
 				if (pointsList.Count < 2 || pointsArr.Count <= 0)
 						return;
 				int size = pointsArr.Count-1;
 				myLine[] myLineArr=new myLine[size];
-				if (size > 1) {
+				if (size > 0) {
 						for (int i = 0; i < size; i++) {
 								myLineArr [i].StartPoint = pointsArr [i];
 								myLineArr [i].EndPoint = pointsArr [i + 1];
 						}
 				}
-				// With size 1 the array has one default entry, but this loop doesn't run.
-				for (int i = 0; i < size - 1; i++) {
+				for (int i = 0; i < size; i++) {
 						myLine	line2;
 						line2.StartPoint=pointsList[pointsList.Count-2];
 						line2.EndPoint=pointsList[pointsList.Count-1];

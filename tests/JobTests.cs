@@ -69,6 +69,8 @@ public class JobTests
 			new[] { "down 2 0", "move 4 -2", "sound onWrongTouch" },
 			new[] { "down 2 0", "move 2 1", "move 3 1", "move 3 0", "move 1 0.5", "sound onWrongTouch" },
 			new[] { "down 2 0", "move 1 2", "move 2 2", "sound onWrongTouch" },
+			new[] { "down 2 0.4", "move 1 1", "move 1 -1", "sound onWrongTouch" },
+			new[] { "down 2 0.4", "move 5 0.4", "move 4.2 -1", "move 4 0.45", "sound onWrongTouch" },
 		};
 		foreach (string[] mistake in mistakes)
 		{
@@ -77,9 +79,9 @@ public class JobTests
 			Run("move 4 0", "up");
 			Assert.Equal(2, LinePoints());
 		}
-		Assert.Equal(4, Engine.objects.Count(o => o.name == "Spark(Clone)"));
+		Assert.Equal(6, Engine.objects.Count(o => o.name == "Spark(Clone)"));
 		Run(Finish.Skip(3).ToArray());
-		Assert.Equal(2, GameManager.instance.StarsCount);
+		Assert.Equal(1, GameManager.instance.StarsCount);
 	}
 
 	[Fact]
